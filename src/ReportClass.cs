@@ -1,0 +1,458 @@
+using System;
+using System.Drawing;
+using System.Drawing.Printing;
+using System.Data;
+
+namespace ReportLibrary
+{
+    public partial class ReportClass
+    {
+        int PageCount = 0; // current printed page
+        int ReportRowCount = 0; // track the printed line count to determine when to stop printing
+        decimal[] TotCol = new decimal[0]; // totals amounts
+        public PrintDocument MyDoc = new PrintDocument(); // points to the printdocument
+        DataTable dt = new DataTable();
+
+        bool bIsLandscape;
+        bool bReportHasLogo;
+        bool bReportHasTitle;
+        bool bReportTitleFirstPageOnly;
+        int iReportLogoHeight;
+        int iReportLogoWidth;
+        int iReportTitleHeight;
+        Font fntReportTitleFont;
+        Font fntReportHeaderFont;
+        Font fntReportBodyFont;
+        Brush brReportTitleFontColor;
+        Brush brReportHeaderBackgroundColor;
+        Brush brReportHeaderFontColor;
+        bool bReportHideGrid;
+        StringAlignment saReportHeaderCellAlignment;
+        StringAlignment saReportTitleAlignment;
+        StringAlignment saReportNumericAlignment;
+        bool bReportShowTotals;
+        int iTableWidth;
+        string sReportTitle;
+        Image imReportLogo;
+        int iHeaderRowHeight;
+        int iRowHeight;
+
+        private PrintDocument _ReportPrintDocument = new PrintDocument();
+        private bool _IsLandscape = false;
+        private DataTable _ReportSource;
+        private int _TableWidth = 0;
+        private int _RowHeight = 20;
+        private int _HeaderRowHeight = 30;
+        private int _TitleHeight = 40;
+        private int _LogoHeight = 75;
+        private int _LogoWidth = 150;
+        private StringAlignment _NumericAlignment = StringAlignment.Near;
+        private StringAlignment _TitleAlignment = StringAlignment.Center;
+        private StringAlignment _HeaderCellAlignment = StringAlignment.Near;
+        private Brush _TitleFontColor = Brushes.Black;
+        private Brush _HeaderFontColor = Brushes.Black;
+        private Brush _HeaderBackgroundColor = Brushes.White;
+        private Font _TitleFont = new Font("Arial", 12, FontStyle.Bold);
+        private Font _HeaderFont = new Font("Arial", 9, FontStyle.Bold);
+        private Font _BodyFont = new Font("Arial", 8);
+        private bool _HideGrid = true;
+        private bool _HasTitle = false;
+        private bool _ReportTitleFirstPageOnly = true;
+        private string _ReportTitle = "";
+        private Image _ReportLogo;
+        private bool _ReportHasLogo = false;
+        private bool _ReportShowTotals = false;
+
+        public ReportClass() // Construtor
+        {
+            MyDoc = ReportPrintDocument; // this class wraps the report's printdocument
+            MyDoc.PrintPage += new System.Drawing.Printing.PrintPageEventHandler(PrintReport); // declare which method should be called to print the instance
+            InitializeFields(); // set initial configuration values for this instance
+        }
+
+        public PrintDocument ReportPrintDocument
+        {
+            get
+            {
+                return _ReportPrintDocument;
+            }
+            set
+            {
+                _ReportPrintDocument = value;
+            }
+        }
+        public bool IsLandscape
+        {
+            get
+            {
+                return _IsLandscape;
+            }
+            set
+            {
+                _IsLandscape = value;
+                MyDoc.DefaultPageSettings.Landscape = value;
+                bIsLandscape = value;
+            }
+        }
+        public DataTable ReportSource
+        {
+            get
+            {
+                return _ReportSource;
+            }
+            set
+            {
+                _ReportSource = value;
+                dt = value;
+            }
+        }
+        public int TableWidth
+        {
+            get
+            {
+                return _TableWidth;
+            }
+            set
+            {
+                _TableWidth = value;
+                iTableWidth = _TableWidth;
+            }
+        }
+        public int RowHeight
+        {
+            get
+            {
+                return _RowHeight;
+            }
+            set
+            {
+                _RowHeight = value;
+                iRowHeight = _RowHeight;
+            }
+        }
+        public int HeaderRowHeight
+        {
+            get
+            {
+                return _HeaderRowHeight;
+            }
+            set
+            {
+                _HeaderRowHeight = value;
+                iHeaderRowHeight = _HeaderRowHeight;
+            }
+        }
+        public int TitleHeight
+        {
+            get
+            {
+                return _TitleHeight;
+            }
+            set
+            {
+                _TitleHeight = value;
+                iReportTitleHeight = _TitleHeight;
+            }
+        }
+        public int LogoHeight
+        {
+            get
+            {
+                return _LogoHeight;
+            }
+            set
+            {
+                _LogoHeight = value;
+                iReportLogoHeight = _LogoHeight;
+            }
+        }
+        public int LogoWidth
+        {
+            get
+            {
+                return _LogoWidth;
+            }
+            set
+            {
+                _LogoWidth = value;
+                iReportLogoWidth = _LogoWidth;
+            }
+        }
+        public StringAlignment NumericAlignment
+        {
+            get
+            {
+                return _NumericAlignment;
+            }
+            set
+            {
+                _NumericAlignment = value;
+                saReportNumericAlignment = _NumericAlignment;
+            }
+        }
+        public StringAlignment TitleAlignment
+        {
+            get
+            {
+                return _TitleAlignment;
+            }
+            set
+            {
+                _TitleAlignment = value;
+                saReportTitleAlignment = _TitleAlignment;
+            }
+        }
+        public StringAlignment HeaderCellAlignment
+        {
+            get
+            {
+                return _HeaderCellAlignment;
+            }
+            set
+            {
+                _HeaderCellAlignment = value;
+                saReportHeaderCellAlignment = _HeaderCellAlignment;
+            }
+        }
+        public Brush TitleFontColor
+        {
+            get
+            {
+                return _TitleFontColor;
+            }
+            set
+            {
+                _TitleFontColor = value;
+                brReportTitleFontColor = _TitleFontColor;
+            }
+        }
+        public Brush HeaderFontColor
+        {
+            get
+            {
+                return _HeaderFontColor;
+            }
+            set
+            {
+                _HeaderFontColor = value;
+                brReportHeaderFontColor = _HeaderFontColor;
+            }
+        }
+        public Brush HeaderBackgroundColor
+        {
+            get
+            {
+                return _HeaderBackgroundColor;
+            }
+            set
+            {
+                _HeaderBackgroundColor = value;
+                brReportHeaderBackgroundColor = _HeaderBackgroundColor;
+            }
+        }
+        public Font TitleFont
+        {
+            get
+            {
+                return _TitleFont;
+            }
+            set
+            {
+                _TitleFont = value;
+                fntReportTitleFont = _TitleFont;
+            }
+        }
+        public Font HeaderFont
+        {
+            get
+            {
+                return _HeaderFont;
+            }
+            set
+            {
+                _HeaderFont = value;
+                fntReportHeaderFont = _HeaderFont;
+            }
+        }
+        public Font BodyFont
+        {
+            get
+            {
+                return _BodyFont;
+            }
+            set
+            {
+                _BodyFont = value;
+                fntReportBodyFont = _BodyFont;
+            }
+        }
+        public bool HideGrid
+        {
+            get
+            {
+                return _HideGrid;
+            }
+            set
+            {
+                _HideGrid = value;
+                bReportHideGrid = _HideGrid;
+            }
+        }
+        public bool HasTitle
+        {
+            get
+            {
+                return _HasTitle;
+            }
+            set
+            {
+                _HasTitle = value;
+                bReportHasTitle = _HasTitle;
+            }
+        }
+        public bool ReportTitleFirstPageOnly
+        {
+            get
+            {
+                return _ReportTitleFirstPageOnly;
+            }
+            set
+            {
+                _ReportTitleFirstPageOnly = value;
+                bReportTitleFirstPageOnly = _ReportTitleFirstPageOnly;
+            }
+        }
+        public string ReportTitle
+        {
+            get
+            {
+                return _ReportTitle;
+            }
+            set
+            {
+                _ReportTitle = value;
+                sReportTitle = _ReportTitle;
+            }
+        }
+        public Image ReportLogo
+        {
+            get
+            {
+                return _ReportLogo;
+            }
+            set
+            {
+                _ReportLogo = value;
+                imReportLogo = _ReportLogo;
+            }
+        }
+        public bool ReportHasLogo
+        {
+            get
+            {
+                return _ReportHasLogo;
+            }
+            set
+            {
+                _ReportHasLogo = value;
+                bReportHasLogo = _ReportHasLogo;
+            }
+        }
+        public bool ReportShowTotals
+        {
+            get
+            {
+                return _ReportShowTotals;
+            }
+            set
+            {
+                _ReportShowTotals = value;
+                bReportShowTotals = _ReportShowTotals;
+            }
+        }
+
+        private void InitializeFields()
+        {
+            // set configuration values for this pnstance
+            bIsLandscape = IsLandscape;
+            bReportHasLogo = ReportHasLogo;
+            bReportHasTitle = HasTitle;
+            bReportTitleFirstPageOnly = ReportTitleFirstPageOnly;
+
+            iReportLogoHeight = LogoHeight;
+            iReportLogoWidth = LogoWidth;
+            iReportTitleHeight = TitleHeight;
+
+            fntReportTitleFont = TitleFont;
+            fntReportHeaderFont = HeaderFont;
+            fntReportBodyFont = BodyFont;
+
+            brReportTitleFontColor = TitleFontColor;
+            brReportHeaderBackgroundColor = HeaderBackgroundColor;
+            brReportHeaderFontColor = HeaderFontColor;
+
+            bReportHideGrid = HideGrid;
+
+            saReportHeaderCellAlignment = HeaderCellAlignment;
+            saReportTitleAlignment = TitleAlignment;
+            saReportNumericAlignment = NumericAlignment;
+            bReportShowTotals = ReportShowTotals;
+            iTableWidth = TableWidth;
+            sReportTitle = ReportTitle;
+            imReportLogo = ReportLogo;
+
+            iHeaderRowHeight = HeaderRowHeight;
+            iRowHeight = RowHeight;
+        }
+
+        private void ReDim(ref decimal[] arr, int length)
+        {
+            // Implement the redim statement
+            decimal[] objArray = new decimal[length];
+            if (length > arr.Length)
+            {
+                System.Array.Copy(arr, 0, objArray, 0, arr.Length);
+                arr = objArray;
+            }
+            else
+            {
+                System.Array.Copy(arr, 0, objArray, 0, length);
+                arr = objArray;
+            }
+        }
+
+        public Boolean IsNumeric(String s)
+        {
+            try
+            {
+                Decimal.Parse(s);
+                return true;
+            }
+            catch
+            {
+                return false;
+            }
+        }
+
+        private float GetRowHeight(Object[] sArray, Font fntReportBodyFont, int colWidth, int defaultValue, PrintPageEventArgs e)
+        {
+            int i = 0;
+            float maxHeight = 0, height = 0;
+
+            try
+            {
+                // calculate the maximum row height based on its contents
+                for (i = 0; i <= sArray.GetUpperBound(0); i++)
+                {
+                    height = e.Graphics.MeasureString(sArray[i].ToString(), fntReportBodyFont, colWidth).Height;
+                    maxHeight = Math.Max(maxHeight, height);
+                }
+            }
+            catch
+            {
+                maxHeight = defaultValue;
+            }
+            return maxHeight + 2;
+        }
+    }
+}
