@@ -10,6 +10,7 @@ namespace ReportLibrary
         int PageCount = 0; // current printed page
         int ReportRowCount = 0; // track the printed line count to determine when to stop printing
         decimal[] TotCol = new decimal[0]; // totals amounts
+        bool[] bTotCol = new bool[0]; // columns that hold a numeric cell
         public PrintDocument MyDoc = new PrintDocument(); // points to the printdocument
         DataTable dt = new DataTable();
 
@@ -453,6 +454,110 @@ namespace ReportLibrary
                 maxHeight = defaultValue;
             }
             return maxHeight + 2;
+        }
+
+        private void PrintReport(object sender, PrintPageEventArgs e)
+        {
+            // print one page of the report, called by the printdocument for each page
+            const float fPt = 0.72F; // points in a hundredth of an inch, the unit of the sizes and margins
+            e.Graphics.PageUnit = GraphicsUnit.Point; // text and lines share this unit on every print surface
+            RectangleF rcMargins = new RectangleF(e.MarginBounds.X * fPt, e.MarginBounds.Y * fPt, e.MarginBounds.Width * fPt, e.MarginBounds.Height * fPt);
+            int iColCount = dt.Columns.Count;
+            float fWidth = (iTableWidth > 0) ? iTableWidth * fPt : rcMargins.Width; // table width
+            float fColWidth = fWidth / iColCount; // the columns share the width equally
+            float fTop = rcMargins.Top; // where the next line goes
+            StringFormat sf = new StringFormat();
+            sf.LineAlignment = StringAlignment.Center;
+            int i = 0;
+
+            PageCount++;
+            if (PageCount == 1)
+            {
+                ReDim(ref TotCol, iColCount);
+                bTotCol = new bool[iColCount];
+            }
+
+            // the heading: logo and title
+            if (PageCount == 1 || !bReportTitleFirstPageOnly)
+            {
+                if (bReportHasLogo)
+                {
+                    e.Graphics.DrawImage(imReportLogo, rcMargins.Left, fTop, iReportLogoWidth * fPt, iReportLogoHeight * fPt);
+                    fTop += iReportLogoHeight * fPt;
+                }
+                if (bReportHasTitle)
+                {
+                    sf.Alignment = saReportTitleAlignment;
+                    e.Graphics.DrawString(sReportTitle, fntReportTitleFont, brReportTitleFontColor, new RectangleF(rcMargins.Left, fTop, fWidth, iReportTitleHeight * fPt), sf);
+                    fTop += iReportTitleHeight * fPt;
+                }
+            }
+
+            // the header row, on every page
+            sf.Alignment = saReportHeaderCellAlignment;
+            for (i = 0; i < iColCount; i++)
+            {
+                RectangleF rcCell = new RectangleF(rcMargins.Left + i * fColWidth, fTop, fColWidth, iHeaderRowHeight * fPt);
+                e.Graphics.FillRectangle(brReportHeaderBackgroundColor, rcCell);
+                DrawCell(e.Graphics, dt.Columns[i].ColumnName, fntReportHeaderFont, brReportHeaderFontColor, rcCell, sf);
+            }
+            fTop += iHeaderRowHeight * fPt;
+
+            // the body rows, as many as fit on the page
+            while (ReportRowCount < dt.Rows.Count)
+            {
+                Object[] oaRow = dt.Rows[ReportRowCount].ItemArray;
+                float fRowHeight = Math.Max(iRowHeight * fPt, GetRowHeight(oaRow, fntReportBodyFont, (int)fColWidth, (int)(iRowHeight * fPt), e));
+                if (fTop + fRowHeight > rcMargins.Bottom)
+                {
+                    e.HasMorePages = true; // the row starts the next page
+                    return;
+                }
+                for (i = 0; i < iColCount; i++)
+                {
+                    string sCell = oaRow[i].ToString();
+                    sf.Alignment = StringAlignment.Near;
+                    if (IsNumeric(sCell))
+                    {
+                        sf.Alignment = saReportNumericAlignment;
+                        TotCol[i] += Decimal.Parse(sCell);
+                        bTotCol[i] = true;
+                    }
+                    DrawCell(e.Graphics, sCell, fntReportBodyFont, Brushes.Black, new RectangleF(rcMargins.Left + i * fColWidth, fTop, fColWidth, fRowHeight), sf);
+                }
+                fTop += fRowHeight;
+                ReportRowCount++;
+            }
+
+            // the totals row after the last row
+            if (bReportShowTotals)
+            {
+                if (fTop + iRowHeight * fPt > rcMargins.Bottom)
+                {
+                    e.HasMorePages = true; // the totals start the next page
+                    return;
+                }
+                sf.Alignment = saReportNumericAlignment;
+                for (i = 0; i < iColCount; i++)
+                {
+                    DrawCell(e.Graphics, bTotCol[i] ? TotCol[i].ToString() : "", fntReportBodyFont, Brushes.Black, new RectangleF(rcMargins.Left + i * fColWidth, fTop, fColWidth, iRowHeight * fPt), sf);
+                }
+            }
+
+            // the last page: start again for the next print
+            PageCount = 0;
+            ReportRowCount = 0;
+            ReDim(ref TotCol, 0);
+        }
+
+        private void DrawCell(Graphics g, string sText, Font fnt, Brush br, RectangleF rcCell, StringFormat sf)
+        {
+            // draw a cell's text and, unless the grid is hidden, its border
+            g.DrawString(sText, fnt, br, rcCell, sf);
+            if (!bReportHideGrid)
+            {
+                g.DrawRectangle(Pens.Black, rcCell.X, rcCell.Y, rcCell.Width, rcCell.Height);
+            }
         }
     }
 }
