@@ -459,8 +459,10 @@ namespace ReportLibrary
         private void PrintReport(object sender, PrintPageEventArgs e)
         {
             // print one page of the report, called by the printdocument for each page
-            const float fPt = 0.72F; // points in a hundredth of an inch, the unit of the sizes and margins
-            e.Graphics.PageUnit = GraphicsUnit.Point; // text and lines share this unit on every print surface
+            // Mono places text in the surface's own unit, whatever the page unit: points on paper, pixels of a hundredth of an inch in a preview
+            bool bPreview = MyDoc.PrintController.IsPreview;
+            e.Graphics.PageUnit = bPreview ? GraphicsUnit.Display : GraphicsUnit.Point;
+            float fPt = bPreview ? 1F : 0.72F; // page units in a hundredth of an inch, the unit of the sizes and margins
             RectangleF rcMargins = new RectangleF(e.MarginBounds.X * fPt, e.MarginBounds.Y * fPt, e.MarginBounds.Width * fPt, e.MarginBounds.Height * fPt);
             int iColCount = dt.Columns.Count;
             float fWidth = (iTableWidth > 0) ? iTableWidth * fPt : rcMargins.Width; // table width
