@@ -459,7 +459,8 @@ namespace ReportLibrary
         private void PrintReport(object sender, PrintPageEventArgs e)
         {
             // print one page of the report, called by the printdocument for each page
-            // Mono places text in the surface's own unit, whatever the page unit: points on paper, pixels of a hundredth of an inch in a preview
+            // Mono places text in the surface's own unit whatever the page unit:
+            // points on paper, pixels of a hundredth of an inch in a preview
             bool bPreview = MyDoc.PrintController.IsPreview;
             e.Graphics.PageUnit = bPreview ? GraphicsUnit.Display : GraphicsUnit.Point;
             float fPt = bPreview ? 1F : 0.72F; // page units in a hundredth of an inch, the unit of the sizes and margins
@@ -468,6 +469,7 @@ namespace ReportLibrary
             float fWidth = (iTableWidth > 0) ? iTableWidth * fPt : rcMargins.Width; // table width
             float fColWidth = fWidth / iColCount; // the columns share the width equally
             float fTop = rcMargins.Top; // where the next line goes
+            float fRowMin = iRowHeight * fPt; // the least height of a row
             StringFormat sf = new StringFormat();
             sf.LineAlignment = StringAlignment.Center;
             int i = 0;
@@ -509,7 +511,7 @@ namespace ReportLibrary
             while (ReportRowCount < dt.Rows.Count)
             {
                 Object[] oaRow = dt.Rows[ReportRowCount].ItemArray;
-                float fRowHeight = Math.Max(iRowHeight * fPt, GetRowHeight(oaRow, fntReportBodyFont, (int)fColWidth, (int)(iRowHeight * fPt), e));
+                float fRowHeight = Math.Max(fRowMin, GetRowHeight(oaRow, fntReportBodyFont, (int)fColWidth, (int)fRowMin, e));
                 if (fTop + fRowHeight > rcMargins.Bottom)
                 {
                     e.HasMorePages = true; // the row starts the next page
@@ -534,7 +536,7 @@ namespace ReportLibrary
             // the totals row after the last row
             if (bReportShowTotals)
             {
-                if (fTop + iRowHeight * fPt > rcMargins.Bottom)
+                if (fTop + fRowMin > rcMargins.Bottom)
                 {
                     e.HasMorePages = true; // the totals start the next page
                     return;
@@ -542,7 +544,7 @@ namespace ReportLibrary
                 sf.Alignment = saReportNumericAlignment;
                 for (i = 0; i < iColCount; i++)
                 {
-                    DrawCell(e.Graphics, bTotCol[i] ? TotCol[i].ToString() : "", fntReportBodyFont, Brushes.Black, new RectangleF(rcMargins.Left + i * fColWidth, fTop, fColWidth, iRowHeight * fPt), sf);
+                    DrawCell(e.Graphics, bTotCol[i] ? TotCol[i].ToString() : "", fntReportBodyFont, Brushes.Black, new RectangleF(rcMargins.Left + i * fColWidth, fTop, fColWidth, fRowMin), sf);
                 }
             }
 
