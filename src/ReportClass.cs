@@ -64,10 +64,10 @@ namespace ReportLibrary
         private bool _ReportHasLogo = false;
         private bool _ReportShowTotals = false;
 
-        public ReportClass() // Construtor
+        public ReportClass() // Constructor
         {
             MyDoc = ReportPrintDocument; // this class wraps the report's printdocument
-            MyDoc.PrintPage += new System.Drawing.Printing.PrintPageEventHandler(PrintReport); // declare which method should be called to print the instance
+            MyDoc.PrintPage += new PrintPageEventHandler(PrintReport); // declare which method should be called to print the instance
             InitializeFields(); // set initial configuration values for this instance
         }
 
@@ -374,7 +374,7 @@ namespace ReportLibrary
 
         private void InitializeFields()
         {
-            // set configuration values for this pnstance
+            // set configuration values for this instance
             bIsLandscape = IsLandscape;
             bReportHasLogo = ReportHasLogo;
             bReportHasTitle = HasTitle;
