@@ -11,7 +11,7 @@ namespace ReportLibrary
         int ReportRowCount = 0; // track the printed line count to determine when to stop printing
         decimal[] TotCol = new decimal[0]; // totals amounts
         bool[] bTotCol = new bool[0]; // columns that hold a numeric cell
-        public PrintDocument MyDoc = new PrintDocument(); // points to the printdocument
+        public PrintDocument MyDoc; // points to the printdocument
         DataTable dt = new DataTable();
 
         bool bIsLandscape;
