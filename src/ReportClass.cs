@@ -409,16 +409,16 @@ namespace ReportLibrary
         private void ReDim(ref decimal[] arr, int length)
         {
             // Implement the redim statement
-            decimal[] objArray = new decimal[length];
+            decimal[] newArray = new decimal[length];
             if (length > arr.Length)
             {
-                System.Array.Copy(arr, 0, objArray, 0, arr.Length);
-                arr = objArray;
+                Array.Copy(arr, 0, newArray, 0, arr.Length);
+                arr = newArray;
             }
             else
             {
-                System.Array.Copy(arr, 0, objArray, 0, length);
-                arr = objArray;
+                Array.Copy(arr, 0, newArray, 0, length);
+                arr = newArray;
             }
         }
 
@@ -435,17 +435,16 @@ namespace ReportLibrary
             }
         }
 
-        private float GetRowHeight(Object[] sArray, Font fntReportBodyFont, int colWidth, int defaultValue, PrintPageEventArgs e)
+        private float GetRowHeight(Object[] oaRow, Font fntReportBodyFont, int colWidth, int defaultValue, PrintPageEventArgs e)
         {
-            int i = 0;
             float maxHeight = 0, height = 0;
 
             try
             {
                 // calculate the maximum row height based on its contents
-                for (i = 0; i <= sArray.GetUpperBound(0); i++)
+                for (int i = 0; i <= oaRow.GetUpperBound(0); i++)
                 {
-                    height = e.Graphics.MeasureString(sArray[i].ToString(), fntReportBodyFont, colWidth).Height;
+                    height = e.Graphics.MeasureString(oaRow[i].ToString(), fntReportBodyFont, colWidth).Height;
                     maxHeight = Math.Max(maxHeight, height);
                 }
             }
